@@ -430,7 +430,7 @@ namespace PolygonEditor
 
 
                 string sizeString = String.Empty;
-                String decSec = license.Decrypt("");
+                String decSec = license.Decrypt(Constant.FormatString.CleaningCheckParameter);
                 sizeString = string.Format(decSec,
                     inputFileParam,
                     this.pathWrapping(this.cleanInputFile.Text),
