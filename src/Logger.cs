@@ -30,7 +30,7 @@ namespace PolygonEditor
             // documents there are never touched.
             foreach (string filepath in System.IO.Directory.GetFiles(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), "*PELE.txt"))
             {
-                filename = System.IO.Path.GetFileNameWithoutExtension(filepath);
+                string filename = System.IO.Path.GetFileNameWithoutExtension(filepath);
                 DateTime date;
                 // Strips the trailing four characters "PELE" so only the date is left, e.g.
                 // "20150721PELE" gives "20150721". Math.Max keeps Substring from failing on names

@@ -56,9 +56,9 @@ namespace PolygonEditor
                 // プログレスバー非表示
                 this.prog.Visibility = System.Windows.Visibility.Hidden;
 
-                Logger.CleanLogFiles();
-
                 Logger.filename = DateTime.Now.ToString("yyyyMMdd") + "PELE.txt";
+
+                Logger.CleanLogFiles();
 
                 #region バージョンを取得し、画面表示に設定
 

@@ -22,6 +22,7 @@ namespace PolygonEditor.Tests
                 File.AppendAllText(path, string.Empty);
             }
 
+            string logName = Logger.filename;
             try
             {
                 Logger.CleanLogFiles();
@@ -29,6 +30,7 @@ namespace PolygonEditor.Tests
                 Assert.False(File.Exists(expired));
                 Assert.True(File.Exists(recent));
                 Assert.True(File.Exists(notDate));
+                Assert.Equal(logName, Logger.filename);
             }
             finally
             {
