@@ -466,6 +466,9 @@ namespace PolygonEditor
                     this.polyLib_cleaning.Close();
                 }
 
+                // 実行ボタンを押下可に
+                this.clean.IsEnabled = true;
+
                 Logger.WriteErrorLog(ex);
                 System.Windows.MessageBox.Show(PolygonEditor.Properties.Resources.ExceptionOccured, "Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }
