@@ -875,7 +875,7 @@ namespace PolygonEditor
 
             string fileExtensionList = ".stl.obj.ply.off.nas.bdf.blk";
 
-            int inputExtensionIndex = fileExtensionList.IndexOf(inputFileExtension.ToLower());
+            int inputExtensionIndex = inputFileExtension == string.Empty ? -1 : fileExtensionList.IndexOf(inputFileExtension.ToLower());
             int outputExtensionIndex = fileExtensionList.IndexOf(outputFileExtension.ToLower());
 
             switch (inputExtensionIndex)
