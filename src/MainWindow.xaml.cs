@@ -445,6 +445,10 @@ namespace PolygonEditor
                 psi.RedirectStandardError = true;
                 psi.RedirectStandardOutput = true;
 
+                if (this.polyLib_cleaning != null)
+                {
+                    this.polyLib_cleaning.Dispose();
+                }
                 this.polyLib_cleaning = new Process();
                 this.polyLib_cleaning.StartInfo = psi;
                 this.polyLib_cleaning.OutputDataReceived += new DataReceivedEventHandler(cleaning_OutputDataReceived);
@@ -737,7 +741,8 @@ namespace PolygonEditor
                 Logger.WriteErrorLog(string.Format("ビューアが異常終了しました：{0} \r\n{1}", proc.ExitCode, proc.StandardOutput.ReadLine()));
             }
 
-            this.viewerCount--;
+            System.Threading.Interlocked.Decrement(ref this.viewerCount);
+            proc.Dispose();
         }
         #endregion
         #endregion
@@ -829,7 +834,7 @@ namespace PolygonEditor
 
                 proc.Start();
 
-                this.viewerCount++;
+                System.Threading.Interlocked.Increment(ref this.viewerCount);
                 return;
             }
 
