@@ -568,7 +568,7 @@ namespace PolygonEditor
             TextBox targetBox = sender as TextBox;
             if (targetBox != null)
             {
-                if ((34 <= (int)e.Key && (int)e.Key <= 43) || ((74 <= (int)e.Key && (int)e.Key <= 83))
+                if ((Key.D0 <= e.Key && e.Key <= Key.D9) || (Key.NumPad0 <= e.Key && e.Key <= Key.NumPad9)
                     || Key.Delete == e.Key || Key.OemPeriod == e.Key || Key.Back == e.Key || Key.Tab == e.Key)
                 {
                     e.Handled = false;
