@@ -79,7 +79,7 @@ namespace PolygonEditor
                 bool isParseSuccess = int.TryParse(ConfigurationManager.AppSettings.Get("MaxViewerCount"), out this.MaxCount);
                 if (!isParseSuccess)
                 {
-                    this.MaxCount = 5;
+                    this.MaxCount = Constant.Default.MaxViewerCount;
                 }
 
 
@@ -107,7 +107,7 @@ namespace PolygonEditor
 
                 // 初期値設定
                 string calTol = ConfigurationManager.AppSettings.Get("Tolerance");
-                this.tol.Text = string.IsNullOrWhiteSpace(calTol) ? "0.01" : calTol;
+                this.tol.Text = string.IsNullOrWhiteSpace(calTol) ? Constant.Default.Tolerance : calTol;
                 int isSmoothOrNot;
                 bool isSmoothParse = int.TryParse(ConfigurationManager.AppSettings.Get("SmoothOrNot"), out isSmoothOrNot);
                 if (isSmoothParse)
@@ -185,10 +185,10 @@ namespace PolygonEditor
                 }
 
                 string shellNum = ConfigurationManager.AppSettings.Get("ShellNum");
-                this.byShell2.Text = string.IsNullOrWhiteSpace(shellNum) ? "1" : shellNum;
+                this.byShell2.Text = string.IsNullOrWhiteSpace(shellNum) ? Constant.Default.ShellNum : shellNum;
 
                 string faceNum = ConfigurationManager.AppSettings.Get("FaceNum");
-                this.byFace2.Text = string.IsNullOrWhiteSpace(faceNum) ? "100" : faceNum;
+                this.byFace2.Text = string.IsNullOrWhiteSpace(faceNum) ? Constant.Default.FaceNum : faceNum;
                 
             }
             catch (Exception ex)
@@ -228,20 +228,20 @@ namespace PolygonEditor
             switch (this.currentTab)
             {
                 case 0:
-                    this.MainWindow1.Height = 665;
+                    this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_EXPANDED_CLEAN;
                     break;
                 case 1:
-                    this.MainWindow1.Height = 380;
+                    this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_EXPANDED_INFORMATION;
                     break;
                 case 2:
-                    this.MainWindow1.Height = 380;
+                    this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_EXPANDED_INFORMATION;
                     break;
             }
         }
 
         private void Expander_Collapsed(object sender, RoutedEventArgs e)
         {
-            this.MainWindow1.Height = 380;
+            this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_COLLAPSED;
         }
 
         private void cleanTab_GotFocus(object sender, RoutedEventArgs e)
@@ -250,24 +250,24 @@ namespace PolygonEditor
 
             if (this.cleanExpander.IsExpanded)
             {
-                this.MainWindow1.Height = 665;
+                this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_EXPANDED_CLEAN;
             }
             else
             {
-                this.MainWindow1.Height = 380;
+                this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_COLLAPSED;
             }
         }
 
         private void viewerTab_GotFocus(object sender, RoutedEventArgs e)
         {
             this.currentTab = 1;
-            this.MainWindow1.Height = 380;
+            this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_COLLAPSED;
         }
 
         private void informationTab_GotFocus(object sender, RoutedEventArgs e)
         {
             this.currentTab = 2;
-            this.MainWindow1.Height = 380;
+            this.MainWindow1.Height = Constant.Style.WINDOW_HEIGHT_COLLAPSED;
 
         }
         #endregion
@@ -415,11 +415,11 @@ namespace PolygonEditor
                 int operation = 0;
                 if (this.byShellNum.IsChecked == true)
                 {
-                    operation = int.Parse(string.IsNullOrEmpty(this.byShell2.Text) ? "1" : this.byShell2.Text);
+                    operation = int.Parse(string.IsNullOrEmpty(this.byShell2.Text) ? Constant.Default.ShellNum : this.byShell2.Text);
                 }
                 else if (this.byFaceNum.IsChecked == true)
                 {
-                    operation = -int.Parse(string.IsNullOrEmpty(this.byFace2.Text) ? "100" : this.byFace2.Text);
+                    operation = -int.Parse(string.IsNullOrEmpty(this.byFace2.Text) ? Constant.Default.FaceNum : this.byFace2.Text);
                 }
 
                 // プロセス生成
@@ -434,7 +434,7 @@ namespace PolygonEditor
                 sizeString = string.Format(decSec,
                     inputFileParam,
                     this.pathWrapping(this.cleanInputFile.Text),
-                    string.IsNullOrEmpty(this.tol.Text) ? "0.01" : this.tol.Text,
+                    string.IsNullOrEmpty(this.tol.Text) ? Constant.Default.Tolerance : this.tol.Text,
                     this.isRemoveOverlapFace.IsChecked.Value ? "150" : "0",
                     this.isRemainMaxHole.IsChecked.Value ? "1" : "0",
                     operation);
