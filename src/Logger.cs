@@ -10,8 +10,8 @@ namespace PolygonEditor
     class Logger
     {
         /// <summary>
-        /// Name without extension of the dated log file, in the form yyyyMMdd followed by PELE.
-        /// WriteErrorLog appends to this name, so it must be set before logging.
+        /// Name of the dated log file in the Personal folder, in the form yyyyMMdd followed by
+        /// PELE.txt. WriteErrorLog appends to this file, so it must be set before logging.
         /// </summary>
         public static string filename; // yyyyMMdd + PELE.txt
 
@@ -57,11 +57,11 @@ namespace PolygonEditor
         {
             // The path is built from the Personal folder plus filename, with no extension added
             // here.
-            string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + filename;
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + filename;
 
             // Append creates the file when it does not exist. FileShare.ReadWrite lets another
             // handle stay open on the same log while this one writes.
-            using (FileStream fs = File.Open(dir, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+            using (FileStream fs = File.Open(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
             {
                 // 日付
                 Byte[] info = Encoding.GetEncoding(Constant.Others.ShiftJIS).GetBytes(string.Format(Constant.FormatString.LogHeader, DateTime.Now.ToString(Constant.FormatString.LogHeaderDateStyle)) + Environment.NewLine);
@@ -83,9 +83,9 @@ namespace PolygonEditor
         /// </summary>
         public static void WriteErrorLog(string content)
         {
-            string dir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + filename;
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + filename;
 
-            using (FileStream fs = File.Open(dir, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+            using (FileStream fs = File.Open(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
             {
                 // 日付
                 Byte[] info = Encoding.GetEncoding(Constant.Others.ShiftJIS).GetBytes(string.Format(Constant.FormatString.LogHeader, DateTime.Now.ToString(Constant.FormatString.LogHeaderDateStyle)) + Environment.NewLine);
