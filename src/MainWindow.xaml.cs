@@ -297,10 +297,7 @@ namespace PolygonEditor
 
             if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string inputFileName = string.Empty;
-                string outputFileName = string.Empty;
-
-                inputFileName = ofd.FileName;
+                string inputFileName = ofd.FileName;
                 switch (this.currentTab)
                 {
                     case 0:
@@ -429,9 +426,8 @@ namespace PolygonEditor
                 psi.FileName = this.executablePath + path;
 
 
-                string sizeString = String.Empty;
                 String decSec = license.Decrypt(Constant.FormatString.CleaningCheckParameter);
-                sizeString = string.Format(decSec,
+                string arguments = string.Format(decSec,
                     inputFileParam,
                     this.pathWrapping(this.cleanInputFile.Text),
                     string.IsNullOrEmpty(this.tol.Text) ? Constant.Default.Tolerance : this.tol.Text,
@@ -439,7 +435,7 @@ namespace PolygonEditor
                     this.isRemainMaxHole.IsChecked.Value ? "1" : "0",
                     operation);
 
-                psi.Arguments = sizeString;
+                psi.Arguments = arguments;
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
                 psi.RedirectStandardError = true;
@@ -791,8 +787,8 @@ namespace PolygonEditor
         /// </summary>
         /// <param name="first">第一引数ファイルパス</param>
         /// <param name="second">第二引数ファイルパス</param>
-        /// <param name="isFourth">第三引数</param>
-        private void execViewer(string first, string second, bool isFourth)
+        /// <param name="hasOption">/i オプションを付けるか</param>
+        private void execViewer(string first, string second, bool hasOption)
         {
             if (this.viewerCount < this.MaxCount)
             {
@@ -815,7 +811,7 @@ namespace PolygonEditor
                     return;
                 }
 
-                if (isFourth)
+                if (hasOption)
                 {
                     psi.Arguments = File.Exists(second) ? string.Format("{0} {1} {2}", @"/i", this.pathWrapping(first), this.pathWrapping(second)) : this.pathWrapping(first);
                 }
