@@ -141,7 +141,7 @@ namespace PolygonEditor
             /// <summary>
             /// The value is a period, used where a dot separator is needed.
             /// </summary>
-            public const string Comma = ".";
+            public const string Period = ".";
             public const string Url = "http://www.vendor.example/polygon/";
             public const string FileDialogExt = "*.*";
             public const string ShiftJIS = "shift_jis";
